@@ -73,8 +73,8 @@ namespace SavapiNET
         {
             get
             {
-                // Tied to globalInitProperties, which is assigned last in Initialize and never
-                // cleared by Uninitialize, so this stays true after Uninitialize.
+                // Tied to globalInitProperties, which is assigned last in Initialize and cleared
+                // by Uninitialize.
                 return globalInitProperties != null;
             }
         }
@@ -514,22 +514,24 @@ namespace SavapiNET
             {
                 onAccessPtrScannersMutex.Dispose();
                 CheckResult(NativeMethods.SAVAPI_OA_uninitialize());
+                oaInitialized = false;
             }
 
             if (apcInitialized)
             {
                 CheckResult(NativeMethods.SAVAPI_APC_uninitialize());
+                apcInitialized = false;
             }
 
             // Teardown runs in reverse order of Initialize: on-access, then Protection Cloud, then
             // the core engine, and only then the library is freed.
             CheckResult(NativeMethods.SAVAPI_uninitialize());
+            globalInitProperties = null;
 
             if (savapiModuleHandle != IntPtr.Zero)
             {
-                // The handle is not reset and the init flags are not cleared, so calling
-                // Uninitialize a second time repeats all of these calls.
                 NativeMethods.FreeLibrary(savapiModuleHandle);
+                savapiModuleHandle = IntPtr.Zero;
             }
 
             Scanner.DisposeSyncStructures();
