@@ -21,5 +21,14 @@ namespace SavapiNET
         {
             scanner = new Scanner(ref savapi_fd);
         }
+
+        /// <summary>
+        /// Initializes the event arguments with the scanner kept for an instance.
+        /// </summary>
+        /// <param name="scanner">The scanner kept for the instance.</param>
+        internal OnAccessInstanceEventArgs(Scanner scanner)
+        {
+            this.scanner = scanner;
+        }
     }
 }

@@ -326,6 +326,7 @@ namespace SavapiNET
             // Searches without taking the mutex. If no entry matches, Find returns null and the
             // next line throws.
             var ptrScanner = onAccessPtrScanners.Find(val => (IntPtr)val.savapi_fd == savapi_fd);
+            OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ptrScanner.scanner));
             // Only the scanner is disposed; its entry stays in the list.
             ptrScanner.scanner.Dispose();
             return 0;

@@ -43,7 +43,20 @@ namespace SavapiNET.Tests
                 Assert.True(Savapi.OnAccessStartScan());
                 Assert.False(Savapi.OnAccessStopScan());
 
-                Savapi.Uninitialize();
+                var uninitScanners = new List<Scanner>();
+                EventHandler<OnAccessInstanceEventArgs> uninitHandler = (sender, e) => uninitScanners.Add(e.scanner);
+                Savapi.OnAccessScannerUninitCallback += uninitHandler;
+                try
+                {
+                    Savapi.Uninitialize();
+                }
+                finally
+                {
+                    Savapi.OnAccessScannerUninitCallback -= uninitHandler;
+                }
+
+                Assert.Equal(16, uninitScanners.Count);
+                Assert.Equal(new HashSet<Scanner>(scanners), new HashSet<Scanner>(uninitScanners));
                 Assert.False(Savapi.IsOnAccessInitialized);
                 Assert.All(scanners, s => Assert.Throws<InvalidOperationException>(() => s.GetSavapiInstance()));
             }

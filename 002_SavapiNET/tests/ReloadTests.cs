@@ -81,6 +81,7 @@ namespace SavapiNET.Tests
                 Savapi.EngineReloaded += handler;
                 try
                 {
+                    Savapi.ReloadEngine();
                     File.AppendAllText(sdk.File("xbv00000.vdf"), "Test-Sample=sample text\n");
                     Savapi.RestartEngine();
                     using (var scanner = Savapi.CreateScanner())
@@ -91,7 +92,7 @@ namespace SavapiNET.Tests
                     File.Delete(sdk.File("aevdf.dat"));
                     var ex = Assert.Throws<SavapiException>(() => Savapi.RestartEngine());
                     Assert.Equal(Status.VdfNotFound, ex.Code);
-                    Assert.Equal("ReloadStarted,SignalReloadDone,ReloadStarted,SignalReloadDone", string.Join(",", events));
+                    Assert.Equal("ReloadStarted,SignalReloadDone,ReloadStarted,SignalReloadDone,ReloadStarted,SignalReloadDone", string.Join(",", events));
                 }
                 finally
                 {

@@ -130,6 +130,7 @@ struct instance {
 
 static int initialized;
 static struct engine eng;
+static char *init_engine_dir, *init_vdf_dir;            /* given to SAVAPI_initialize; SAVAPI_reload_engine re-reads them */
 static struct instance *instances;
 static char *malnames_path;
 static char *global_opt[G_COUNT];
@@ -617,8 +618,11 @@ Status SAVAPI_initialize(GlobalInitProperties *props)
     Status s;
     if (initialized) return ALREADY_INITIALIZED;
     if (!props) return INVALID_PARAMETER;
-    if ((s = switch_engine(props->engine_dir, props->vdf_dir, "initialize")) == SUCCESS)
+    if ((s = switch_engine(props->engine_dir, props->vdf_dir, "initialize")) == SUCCESS) {
         initialized = 1;
+        replace(&init_engine_dir, props->engine_dir);
+        replace(&init_vdf_dir, props->vdf_dir);
+    }
     return s;
 }
 
@@ -629,6 +633,8 @@ Status SAVAPI_uninitialize(void)
     while (instances)
         free_instance(instances);
     free_engine(&eng);
+    replace(&init_engine_dir, NULL);
+    replace(&init_vdf_dir, NULL);
     free(malnames_path);
     malnames_path = NULL;
     for (int i = 0; i < G_COUNT; i++)
@@ -644,7 +650,7 @@ Status SAVAPI_reload_engine(void)
 {
     LOCKED;
     if (!initialized) return NOT_INITIALIZED;
-    return switch_engine(eng.engine_dir, eng.vdf_dir, "reload engine");
+    return switch_engine(init_engine_dir, init_vdf_dir, "reload engine");
 }
 
 Status SAVAPI_reload_engine_ex(GlobalInitProperties *props)
