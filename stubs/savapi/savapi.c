@@ -115,7 +115,6 @@ struct engine {
     size_t count;
     uint32_t ave[4], vdf[4];
     char vdf_date[9];                                    /* yyyyMMdd, UTC */
-    char *engine_dir, *vdf_dir;
 };
 
 struct instance {
@@ -209,8 +208,6 @@ static void free_engine(struct engine *e)
     for (size_t i = 0; i < e->count; i++)
         free(e->sigs[i].name);
     free(e->sigs);
-    free(e->engine_dir);
-    free(e->vdf_dir);
     memset(e, 0, sizeof *e);
 }
 
@@ -309,13 +306,9 @@ static Status load_engine(const char *engine_dir, const char *vdf_dir, struct en
     s = read_dat(engine_dir, "aeset.dat", 1, e, e->ave);
     if (s == SUCCESS)
         s = read_dat(vdf_dir, "aevdf.dat", 0, e, e->vdf);
-    if (s != SUCCESS) {
+    if (s != SUCCESS)
         free_engine(e);
-        return s;
-    }
-    e->engine_dir = strdup(engine_dir);
-    e->vdf_dir = strdup(vdf_dir);
-    return SUCCESS;
+    return s;
 }
 
 /* Loads the folders and swaps the new set in only when it loaded completely. */
@@ -334,7 +327,7 @@ static Status switch_engine(const char *engine_dir, const char *vdf_dir, const c
     format_version(ave, sizeof ave, eng.ave);
     format_version(vdf, sizeof vdf, eng.vdf);
     log_msg(LOG_INFO, "%s: engine %s, VDF %s, %zu signatures (engine folder %s, VDF folder %s)",
-            what, ave, vdf, eng.count, eng.engine_dir, eng.vdf_dir);
+            what, ave, vdf, eng.count, engine_dir, vdf_dir);
     return SUCCESS;
 }
 
