@@ -132,7 +132,8 @@ namespace SavapiNET
             // Directory.Delete without recursion fails if any file is still left in the moved
             // folder.
             Directory.Delete(movedEngineDirectory);
-            // Cleared so a repeated undo or a later Dispose throws instead of restoring twice.
+            // Cleared so a repeated undo throws and a later Dispose does nothing instead of
+            // restoring twice.
             movedEngineDirectory = string.Empty;
         }
 
@@ -237,9 +238,12 @@ namespace SavapiNET
 
         public void Dispose()
         {
-            // Dispose restores the files, so disposing without a prior MoveEngineFiles, or after
-            // UndoMoveEngineFiles, throws.
-            UndoMoveEngineFiles();
+            // Dispose restores the files only while they are moved, so it does nothing without a
+            // prior MoveEngineFiles or after UndoMoveEngineFiles.
+            if (!string.IsNullOrEmpty(movedEngineDirectory))
+            {
+                UndoMoveEngineFiles();
+            }
         }
     }
 }

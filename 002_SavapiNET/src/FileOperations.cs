@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using System.Text;
 
 namespace SavapiNET
 {
@@ -205,9 +206,8 @@ namespace SavapiNET
         /// <param name="fopsContext"></param>
         /// <returns></returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        [return: MarshalAs(UnmanagedType.LPStr)]
-        internal delegate string FopsGetsDelegate(IntPtr handle,
-            [In, MarshalAs(UnmanagedType.LPStr)] string str, int num, IntPtr fopsContext);
+        internal delegate IntPtr FopsGetsDelegate(IntPtr handle,
+            [MarshalAs(UnmanagedType.LPStr)] StringBuilder str, int num, IntPtr fopsContext);
 
         /// <summary>
         /// Function declaration that defines which parameters must be present in the SDK function.
@@ -591,14 +591,15 @@ namespace SavapiNET
         /// <summary>
         /// Gets a new string from a file using the SDK's file operations. Works equals "fgets".
         /// </summary>
-        /// <param name="str">A pointer to the string</param>
+        /// <param name="str">The text the buffer starts with</param>
         /// <param name="num">The number of characters to be read at a time</param>
-        /// <returns>The string read</returns>
+        /// <returns>The string read, or null at the end of the file or on an error</returns>
         public string Gets(string str, int num)
         {
-            // The string is marshalled as an ANSI copy, so the native side writes into a temporary
-            // buffer; the text read comes back through the return value.
-            return this.fopsData.Gets(this.FopsHandle, str, num, this.FopsContext);
+            // The SDK writes at most num characters, the terminator included, into the buffer;
+            // the pointer it returns points into the marshalled copy, so it is only tested for null.
+            var buffer = new StringBuilder(str, num);
+            return this.fopsData.Gets(this.FopsHandle, buffer, num, this.FopsContext) == IntPtr.Zero ? null : buffer.ToString();
         }
 
         /// <summary>

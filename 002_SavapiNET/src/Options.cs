@@ -65,6 +65,7 @@ namespace SavapiNET
         SAVAPI_OPTION_NOTIFY_OFFICE = 57,
         SAVAPI_OPTION_NOTIFY_OFFICE_MACRO = 58,
         SAVAPI_OPTION_NOTIFY_ALERTURL = 59,
+        SAVAPI_OPTION_APC_SCAN_TIMEOUT = 60,
     }
 
     /// <summary>

@@ -149,12 +149,12 @@ namespace SavapiNET
         public static FalsePositiveControl falsePositiveControl;
         /// <summary>
         /// Pairs each native on-access handle with the scanner a subscriber supplied; entries are
-        /// added in OnAccessInitCallback and are never removed in this class.
+        /// added in OnAccessInitCallback and removed in OnAccessUninitCallback.
         /// </summary>
         private static System.Collections.Generic.List<OnAccessPtrScanners> onAccessPtrScanners;
         /// <summary>
-        /// Created in OnAccessCreateScanners, not in Initialize; Uninitialize disposes it whenever
-        /// on-access is initialized, so OnAccessCreateScanners must have run first.
+        /// Created in OnAccessCreateScanners, not in Initialize; Uninitialize disposes it when it
+        /// exists, after the on-access instances are gone.
         /// </summary>
         private static System.Threading.Mutex onAccessPtrScannersMutex;
 
@@ -323,11 +323,13 @@ namespace SavapiNET
         }
         private static int OnAccessUninitCallback(IntPtr savapi_fd)
         {
-            // Searches without taking the mutex. If no entry matches, Find returns null and the
-            // next line throws.
+            // If no entry matches, Find returns null and the line after the mutex throws. The entry
+            // is removed, so a handle value the SDK reuses later finds only its own scanner.
+            onAccessPtrScannersMutex.WaitOne();
             var ptrScanner = onAccessPtrScanners.Find(val => (IntPtr)val.savapi_fd == savapi_fd);
+            onAccessPtrScanners.Remove(ptrScanner);
+            onAccessPtrScannersMutex.ReleaseMutex();
             OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ptrScanner.scanner));
-            // Only the scanner is disposed; its entry stays in the list.
             ptrScanner.scanner.Dispose();
             return 0;
         }
@@ -396,8 +398,8 @@ namespace SavapiNET
                 LoggingHelper.TraceMessage("OnAccessStopScan IsOaAccessEnabled = " + IsOaAccessEnabled.ToString(), "OnAccessStopScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 406);
 
                 Status status = NativeMethods.SAVAPI_OA_stop_scan();
-                // Cleared before checking the status, so a failed stop still reports stopped.
-                IsOaAccessEnabled = false;
+                // Set before checking the status, so a failed stop still reports running.
+                IsOaAccessEnabled = status != Status.Success;
                 try
                 {
                     CheckResult(status);
@@ -409,7 +411,7 @@ namespace SavapiNET
                 }
             }
 
-            // Always false when leaving this method.
+            // False when leaving this method, unless the native stop failed.
             return IsOaAccessEnabled;
         }
 
@@ -469,15 +471,15 @@ namespace SavapiNET
             Scanner.globalMutex.WaitOne();
             if (status != Status.Success)
             {
-                // On failure scanners are told to release the engine, and EngineReloaded gets no
-                // SignalReloadDone.
+                // On failure scanners are told to release the engine; EngineReloaded gets
+                // SignalReloadDone either way.
                 Scanner.EngineReload.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.ReleaseScannerForEngineReload));
             }
             else
             {
                 Scanner.EngineReload.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.ReinitializeScanner));
-                EngineReloaded.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.SignalReloadDone));
             }
+            EngineReloaded.SafeInvoke(null, new ReloadEngineEventArgs(ReloadEvent.SignalReloadDone));
             Scanner.globalMutex.ReleaseMutex();
         }
 
@@ -509,12 +511,12 @@ namespace SavapiNET
         /// </summary>
         public static void Uninitialize()
         {
-            // Requires OnAccessCreateScanners to have run; otherwise the mutex is null and this
-            // throws before any native cleanup.
+            // The mutex is null when OnAccessCreateScanners never ran; otherwise the uninit
+            // callbacks still take it, so it is disposed after them.
             if (oaInitialized)
             {
-                onAccessPtrScannersMutex.Dispose();
                 CheckResult(NativeMethods.SAVAPI_OA_uninitialize());
+                onAccessPtrScannersMutex?.Dispose();
                 oaInitialized = false;
             }
 

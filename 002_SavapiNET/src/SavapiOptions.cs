@@ -327,14 +327,12 @@ namespace SavapiNET
         {
             get
             {
-                // Reads and writes the Protection Cloud connection timeout option despite the
-                // property name.
-                return this.SavapiGetInt(Options.SAVAPI_OPTION_APC_CONNECTION_TIMEOUT);
+                return this.SavapiGetInt(Options.SAVAPI_OPTION_APC_SCAN_TIMEOUT);
             }
 
             set
             {
-                this.SavapiSetInt(Options.SAVAPI_OPTION_APC_CONNECTION_TIMEOUT, value);
+                this.SavapiSetInt(Options.SAVAPI_OPTION_APC_SCAN_TIMEOUT, value);
             }
         }
 
@@ -796,17 +794,17 @@ namespace SavapiNET
             {
                 this.scanner.Lock();
                 status = NativeMethods.SAVAPI_set(this.scanner.GetSavapiInstance(), option, value);
+
+                // Checked under the lock, which also guards the stored options; a Busy status
+                // passes and the value is still stored as modified.
+                Savapi.CheckResult(status);
+                // Stored only after CheckResult, so a rejected value is never replayed by Reload.
+                SaveAsModifiedOption(option, value);
             }
             finally
             {
                 this.scanner.Release();
             }
-
-            // Checked after the lock is released; a Busy status passes and the value is still
-            // stored as modified.
-            Savapi.CheckResult(status);
-            // Stored only after CheckResult, so a rejected value is never replayed by Reload.
-            SaveAsModifiedOption(option, value);
         }
 
         /// <summary>

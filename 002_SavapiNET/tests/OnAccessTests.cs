@@ -11,6 +11,11 @@ namespace SavapiNET.Tests
         {
             using (new SdkFolder())
             {
+                // Without OnAccessCreateScanners, Uninitialize still tears everything down.
+                Savapi.Initialize(new SavapiGlobalInitProperties(), ProtectionCloud.Disabled, OnAccessScan.Enabled, EngineReloadHandling.Automatic);
+                Savapi.Uninitialize();
+                Assert.False(Savapi.IsInitialized);
+
                 Savapi.Initialize(new SavapiGlobalInitProperties(), ProtectionCloud.Disabled, OnAccessScan.Enabled, EngineReloadHandling.Automatic);
                 Assert.True(Savapi.IsOnAccessInitialized);
                 Assert.False(Savapi.OnAccessStartScan());

@@ -50,6 +50,7 @@ namespace SavapiNET.Tests
                     Assert.Equal(1024u, options.ArchiveMaxSize);
                     Assert.Equal(HeuristicDetectionLevels.High, options.HeuristicLevel);
                     Assert.Equal("SMART", options.ScanMode);
+                    Assert.Equal(0u, options.ApcScanTimeout);
 
                     // Each scanner has its own values.
                     Assert.True(other.Options.ScanArchive);

@@ -124,6 +124,7 @@ namespace SavapiNET.Tests
                 Assert.Equal(7, Directory.GetFiles(folder).Length);
                 Assert.Empty(Directory.GetDirectories(folder));
                 Assert.Throws<Exception>(() => helper.UndoMoveEngineFiles());
+                helper.Dispose();
             }
             finally
             {

@@ -56,6 +56,7 @@ enum {
     OPT_DETECT_ADSPY = 30, /* ... one per category, in the order of categories[] ... */
     OPT_DESCR_ADSPY = 43,  /* ... one per category ... */
     OPT_NOTIFY_REPAIR = 56, OPT_NOTIFY_OFFICE, OPT_NOTIFY_OFFICE_MACRO, OPT_NOTIFY_ALERTURL,
+    OPT_APC_SCAN_TIMEOUT,
     OPT_COUNT
 };
 #define NCAT 13
@@ -450,7 +451,7 @@ static enum kind option_kind(int id)
     switch (id) {
     case OPT_ARCHIVE_MAX_SIZE: case OPT_ARCHIVE_MAX_REC: case OPT_ARCHIVE_MAX_RATIO:
     case OPT_ARCHIVE_MAX_COUNT: case OPT_HEUR_LEVEL: case OPT_SCAN_TIMEOUT:
-    case OPT_APC_CONNECTION_TIMEOUT: case OPT_FPC_TIMEOUT:
+    case OPT_APC_CONNECTION_TIMEOUT: case OPT_FPC_TIMEOUT: case OPT_APC_SCAN_TIMEOUT:
         return K_NUM;
     case OPT_SCAN_TEMP: case OPT_SCAN_MODE: case OPT_APC_FILE_EXTENSIONS_POLICY:
         return K_STR;
