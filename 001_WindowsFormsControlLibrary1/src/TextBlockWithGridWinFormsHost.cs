@@ -198,7 +198,6 @@ namespace WindowsFormsControlLibrary1
             this.TextBlockWithGrid.textBlock.Inlines.Add(new Run(String3) { Foreground = new SolidColorBrush(TextColorString3) });
             this.TextBlockWithGrid.textBlock.Inlines.Add(new Run(String4) { Foreground = new SolidColorBrush(TextColorString4) });
 
-            var T = this.TextBlockWithGrid.textBlock.Text;
             // Forces a measure pass so DesiredSize, and thus CustSize, reflects the new runs right
             // away.
             this.TextBlockWithGrid.textBlock.UpdateLayout();        

@@ -81,9 +81,9 @@ namespace SavapiNET
 
             for (var i = 0; i < vdfs.Length; i++)
             {
-                var sourceDirectoryFullPath = Path.Combine(sourceDirectory, Path.GetFileName(vdfs[i]));
-                string destinationDirectoryFullPath = Path.Combine(destinationDirectory, Path.GetFileName(vdfs[i]));
-                MoveWithRetry(sourceDirectoryFullPath, destinationDirectoryFullPath);
+                var sourceFileFullPath = Path.Combine(sourceDirectory, Path.GetFileName(vdfs[i]));
+                string destinationFileFullPath = Path.Combine(destinationDirectory, Path.GetFileName(vdfs[i]));
+                MoveWithRetry(sourceFileFullPath, destinationFileFullPath);
             }
         }
 

@@ -228,7 +228,7 @@ namespace SavapiNET
         /// <param name="fopsContext"></param>
         /// <returns></returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate int FopsOpenDelegate(ref IntPtr handle, IntPtr fileName, int mode, IntPtr fileContext, IntPtr               fopsContext);
+        internal delegate int FopsOpenDelegate(ref IntPtr handle, IntPtr fileName, int mode, IntPtr fileContext, IntPtr fopsContext);
 
         /// <summary>
         /// Function declaration that defines which parameters must be present in the SDK function.
@@ -248,7 +248,7 @@ namespace SavapiNET
         /// <param name="fopsContext"></param>
         /// <returns></returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate int FopsPutsDelegate(IntPtr handle, [In, MarshalAs(UnmanagedType.LPStr)] string str, IntPtr                                       fopsContext);
+        internal delegate int FopsPutsDelegate(IntPtr handle, [In, MarshalAs(UnmanagedType.LPStr)] string str, IntPtr fopsContext);
 
         /// <summary>
         /// Function declaration that defines which parameters must be present in the SDK function.
@@ -260,7 +260,7 @@ namespace SavapiNET
         /// <param name="fopsContext"></param>
         /// <returns></returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate int FopsReadDelegate(IntPtr handle, [Out] byte[] buffer, ulong count, ref ulong nread,                                                IntPtr fopsContext);
+        internal delegate int FopsReadDelegate(IntPtr handle, [Out] byte[] buffer, ulong count, ref ulong nread, IntPtr fopsContext);
 
         /// <summary>
         /// Function declaration that defines which parameters must be present in the SDK function.
@@ -335,7 +335,7 @@ namespace SavapiNET
         /// <param name="fopsContext"></param>
         /// <returns></returns>
         [UnmanagedFunctionPointer(CallingConvention.Cdecl)]
-        internal delegate int FopsWriteDelegate(IntPtr handle, IntPtr buffer, ulong count, ref ulong nwritten,                                                 IntPtr fopsContext);
+        internal delegate int FopsWriteDelegate(IntPtr handle, IntPtr buffer, ulong count, ref ulong nwritten, IntPtr fopsContext);
 
         /// <summary>
         /// Handles the SDK's file operations.
@@ -360,17 +360,17 @@ namespace SavapiNET
         {
             // These start at zero and are filled by SAVAPI_get_fops; CheckResult throws on a
             // failed status, so fopsData is never built from an unset pointer.
-            IntPtr Ptr1 = new IntPtr(0);
-            IntPtr Ptr2 = new IntPtr(0);
+            IntPtr fopsDataPointer = IntPtr.Zero;
+            IntPtr fopsContextPointer = IntPtr.Zero;
 
             //Obtain pointers to the file operations struct and its context
-            Savapi.CheckResult(NativeMethods.SAVAPI_get_fops(savapiInstance, ref Ptr1, ref Ptr2));
+            Savapi.CheckResult(NativeMethods.SAVAPI_get_fops(savapiInstance, ref fopsDataPointer, ref fopsContextPointer));
 
             //Instantiate the data class
-            this.fopsData = (FileOperationsData)Marshal.PtrToStructure(Ptr1, typeof(FileOperationsData));
+            this.fopsData = (FileOperationsData)Marshal.PtrToStructure(fopsDataPointer, typeof(FileOperationsData));
             // The context from the SDK is stored here, but the three-argument constructor replaces
             // it with the one supplied by a callback.
-            this.FopsContext = Ptr2;
+            this.FopsContext = fopsContextPointer;
         }
 
         /// <summary>
@@ -629,7 +629,7 @@ namespace SavapiNET
         /// <returns>The result code of the SDK</returns>
         public int Putc(int character)
         {
-            return this.fopsData.Putc(this.FopsHandle, character, this.FopsContext); ;
+            return this.fopsData.Putc(this.FopsHandle, character, this.FopsContext);
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace SavapiNET
         /// <returns>The result code of the SDK</returns>
         public int Flush()
         {
-            return this.fopsData.Flush(this.FopsHandle, this.FopsContext); ;
+            return this.fopsData.Flush(this.FopsHandle, this.FopsContext);
         }
 
         #endregion

@@ -101,16 +101,16 @@ namespace SavapiNET
                 // results joined; a file that matches two parts is listed twice.
                 if (searchPattern.Contains('|'))
                 {
-                    var directories = new List<string>();
+                    var allFiles = new List<string>();
                     foreach (var s in searchPattern.Split('|'))
                     {
                         if (_scanWasAborted)
                             break;
                         var files = Directory.GetFiles(directory, s);
-                        directories.AddRange(files);
+                        allFiles.AddRange(files);
                     }
                     // On abort the files found so far are still returned.
-                    return directories;
+                    return allFiles;
                 }
                 else
                     return Directory.EnumerateFiles(directory, searchPattern);

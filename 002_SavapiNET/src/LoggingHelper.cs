@@ -57,9 +57,7 @@ namespace SavapiNET
             // stays closed.
             try
             {
-                string path = string.Empty;
-
-                path = Path.Combine(LoggingHelper.AppData, "debugEngine.log");
+                string path = Path.Combine(LoggingHelper.AppData, "debugEngine.log");
                 if (!LoggerEngine.IsOpen)
                     LoggerEngine.Open(path, false);
             }

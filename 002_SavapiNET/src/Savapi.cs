@@ -280,7 +280,7 @@ namespace SavapiNET
 
             // If this or a later step throws, the core engine remains initialized while
             // IsInitialized still reports false.
-            Scanner.CreateSyncStrctures();
+            Scanner.CreateSyncStructures();
 
             if (protectionCloud == ProtectionCloud.Enabled)
             {
@@ -326,7 +326,7 @@ namespace SavapiNET
             // If no entry matches, Find returns null and the line after the mutex throws. The entry
             // is removed, so a handle value the SDK reuses later finds only its own scanner.
             onAccessPtrScannersMutex.WaitOne();
-            var ptrScanner = onAccessPtrScanners.Find(val => (IntPtr)val.savapi_fd == savapi_fd);
+            var ptrScanner = onAccessPtrScanners.Find(val => val.savapi_fd == savapi_fd);
             onAccessPtrScanners.Remove(ptrScanner);
             onAccessPtrScannersMutex.ReleaseMutex();
             OnAccessScannerUninitCallback.SafeInvoke(null, new OnAccessInstanceEventArgs(ptrScanner.scanner));
@@ -354,15 +354,13 @@ namespace SavapiNET
         /// </summary>
         public static bool OnAccessStartScan()
         {
-            // The file path and line number passed here are fixed text and do not follow changes
-            // to this file.
-            LoggingHelper.TraceMessage("OnAccessStartScan IsOaAccessEnabled = " + IsOaAccessEnabled.ToString(), "OnAccessStartScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 383);
+            LoggingHelper.TraceMessage("OnAccessStartScan IsOaAccessEnabled = " + IsOaAccessEnabled.ToString());
 
             Status status = NativeMethods.SAVAPI_OA_start_scan();
             // The flag records only whether the native start succeeded; it is set before
             // CheckResult so a failure still leaves false.
             IsOaAccessEnabled = status == Status.Success;
-            LoggingHelper.TraceMessage("IsOaAccessEnabled? " + IsOaAccessEnabled.ToString(), "OnAccessStartScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 387);
+            LoggingHelper.TraceMessage("IsOaAccessEnabled? " + IsOaAccessEnabled.ToString());
 
             try
             {
@@ -372,7 +370,7 @@ namespace SavapiNET
             }
             catch (Exception ex)
             {
-                LoggingHelper.TraceMessage("CheckResult? " + ex.Message, "OnAccessStartScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 394);
+                LoggingHelper.TraceMessage("CheckResult? " + ex.Message);
 
             }
 
@@ -395,7 +393,7 @@ namespace SavapiNET
             // OnAccessStartScan is not stopped here.
             if (IsOaAccessEnabled)
             {
-                LoggingHelper.TraceMessage("OnAccessStopScan IsOaAccessEnabled = " + IsOaAccessEnabled.ToString(), "OnAccessStopScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 406);
+                LoggingHelper.TraceMessage("OnAccessStopScan IsOaAccessEnabled = " + IsOaAccessEnabled.ToString());
 
                 Status status = NativeMethods.SAVAPI_OA_stop_scan();
                 // Set before checking the status, so a failed stop still reports running.
@@ -406,7 +404,7 @@ namespace SavapiNET
                 }
                 catch (Exception ex)
                 {
-                    LoggingHelper.TraceMessage("CheckResult? " + ex.Message, "OnAccessStopScan", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 416);
+                    LoggingHelper.TraceMessage("CheckResult? " + ex.Message);
 
                 }
             }
@@ -656,7 +654,7 @@ namespace SavapiNET
             if (status != Status.Success)
             {
                 // Every non-success status is logged, including Busy, which does not throw.
-                LoggingHelper.TraceMessage("Master throw CheckResult: " + status.ToString(), "CheckResult", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 567);
+                LoggingHelper.TraceMessage("Master throw CheckResult: " + status.ToString());
 
                 // Busy counts as success for callers of this method.
                 if (status != Status.Busy)
@@ -672,7 +670,7 @@ namespace SavapiNET
         {
             if (status != Status.Success)
             {
-                LoggingHelper.TraceMessage("Master throw CheckResult: " + status.ToString(), "CheckResultEx", "D:\\B\\IT\\Cyber Privacy Suite - UserGuide\\Savapi\\Savapi.cs", 577);
+                LoggingHelper.TraceMessage("Master throw CheckResult: " + status.ToString());
                 throw new SavapiException(status);
             }
         }
@@ -762,7 +760,7 @@ namespace SavapiNET
                 Version vdfVersion = new Version((int)vdf_version.major, (int)vdf_version.minor, (int)vdf_version.build_major, (int)vdf_version.build_minor);
 
                 // Produces three lines, labeled Engine version, Engine pack and VDF version.
-                return $"{"Engine version: "}{avEngineVersion}{Environment.NewLine}{"Engine pack: "}{avllEngineVersion}{Environment.NewLine}{"VDF version: "}{vdfVersion}";
+                return $"Engine version: {avEngineVersion}{Environment.NewLine}Engine pack: {avllEngineVersion}{Environment.NewLine}VDF version: {vdfVersion}";
             }
         }
     }

@@ -757,7 +757,7 @@ namespace SavapiNET
             }
 
             // Only "1" means true; any other non-empty text is false.
-            return value == "1" ? true : false;
+            return value == "1";
         }
 
         /// <summary>

@@ -76,7 +76,7 @@ namespace SavapiNET
         /// <summary>
         /// Creates the SDK's sync structures used by all scanners.
         /// </summary>
-        internal static void CreateSyncStrctures()
+        internal static void CreateSyncStructures()
         {
             globalMutex = new Mutex();
         }
