@@ -789,17 +789,12 @@ namespace SavapiNET
         /// <exception cref="SavapiException">If the method <b>references</b> or <b>get_string</b> returns status != Success.</exception>
         internal virtual void SavapiSetString(Options option, string value)
         {
-            Status status;
             try
             {
                 this.scanner.Lock();
-                status = NativeMethods.SAVAPI_set(this.scanner.GetSavapiInstance(), option, value);
-
-                // Checked under the lock, which also guards the stored options; a Busy status
-                // passes and the value is still stored as modified.
-                Savapi.CheckResult(status);
-                // Stored only after CheckResult, so a rejected value is never replayed by Reload.
-                SaveAsModifiedOption(option, value);
+                // Checked and stored under the lock, which also guards the stored options; a Busy
+                // status passes and the value is still stored as modified.
+                this.SavapiSetStringNoLock(option, value);
             }
             finally
             {
@@ -815,7 +810,8 @@ namespace SavapiNET
         /// <exception cref="SavapiException">If the status is different from Success.</exception>
         internal virtual void SavapiSetStringNoLock(Options option, string value)
         {
-            // Caller must hold the scanner lock; this method does not take it.
+            // Caller must hold the scanner lock; this method does not take it. The value is stored
+            // only after CheckResult, so a rejected value is never replayed by Reload.
             Savapi.CheckResult(NativeMethods.SAVAPI_set(this.scanner.GetSavapiInstance(), option, value));
             SaveAsModifiedOption(option, value);
         }
